@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Destroyer removes this whole GameObject, for example from an animation or tween callback.
+/// </summary>
+public class PointDestroyer : MonoBehaviour {
+
+	public PointDestroyer () {
+	}
+
+	public void Destroyer () {
+		Destroy (gameObject);
+	}
+}
