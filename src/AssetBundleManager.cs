@@ -23,7 +23,7 @@ public class AssetBundleManager : MonoBehaviour
 
     public List<Bundle> AssetBundles;
 
-    public static string AssetURLBase { get { return "https://assets.example/"; } }
+    public static string AssetURLBase { get { return PlayerPrefs.GetString("AssetURLBase", "https://assets.example/"); } }
 
 
     void Awake()

@@ -24,13 +24,10 @@ public class LifeTable : MonoBehaviour
 	
 	public void removeLife()
 	{
-		// Picks a child whose name contains childCount-1; refresh names full lives
-		// "a_life_is_Life", which contains no digit.
-		int life = transform.childCount-1;
-		
+		// Fades out the first full life that is not already fading.
 		foreach (Transform child in gameObject.transform) 
 		{
-			if((child.name).Contains( ""+life ))
+			if(child.name.Contains("_life_is_Life") && child.gameObject != tmpLife)
 			{
 				child.GetComponent<TweenAlpha>().PlayForward();
 				

@@ -82,8 +82,8 @@ public class TransitionManager : MonoBehaviour {
 			AssetBundle bundle = AssetBundleManager.Instance.GetBundle(assetName, string.Empty);
 			
 			// Save Atlas
-			if ((bundle.mainAsset as UIAtlas) != null) {
-				loadedAtlas.Add (bundle.mainAsset as UIAtlas);
+			if ((bundle.mainAsset as GameObject) != null) {
+				loadedAtlas.Add ((bundle.mainAsset as GameObject).GetComponent<UIAtlas>());
 			}
 			
 			// Save Textures

@@ -41,7 +41,7 @@ public class Utils : MonoBehaviour {
 	   byte[] hash = sha.ComputeHash(ba);
 		
 		try{
-		  byte[] b = File.ReadAllBytes(Application.persistentDataPath + "utilsSave.txt");
+		  byte[] b = File.ReadAllBytes(Application.persistentDataPath + "/utilsSave.txt");
 		
 		// Only the hash length is compared. A shorter file throws, which ends as false.
 		for(int i=0;i<hash.Length;++i){
@@ -62,7 +62,7 @@ public class Utils : MonoBehaviour {
 	   byte[] hash = sha.ComputeHash(ba);
 		
 		try{
-		  File.WriteAllBytes(Application.persistentDataPath + "utilsSave.txt",hash);
+		  File.WriteAllBytes(Application.persistentDataPath + "/utilsSave.txt",hash);
 		}catch(System.Exception){
 		  Debug.LogError("Couldnd write File : utilsSave.txt");
 		}
