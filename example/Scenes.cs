@@ -226,7 +226,9 @@ public static class Scenes {
 		GameObject scoreBig = puzzle.scoreBig = Obj("ScoreBig", root, 0, -1200);
 		TweenPosition slide = Tween<TweenPosition>(scoreBig);
 		slide.from = scoreBig.transform.localPosition;
-		Fade(Sprite("shadow", scoreBig, "Shadow").gameObject, 0, 1);
+		UISprite shadow = Sprite("shadow", scoreBig, "Shadow");
+		shadow.alpha = 0;
+		Fade(shadow.gameObject, 0, 1);
 		Tween<TweenScale>(Sprite("PointLogo", scoreBig, "PointLogo", 0, 200).gameObject).from = Vector3.zero;
 		puzzle.highScore = Label("HighScore", scoreBig, "");
 		puzzle.highScore.gameObject.AddComponent<LabelScore>().duration = 1.5;

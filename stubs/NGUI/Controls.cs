@@ -1,88 +1,37 @@
 // Stand-in for the NGUI interface library: the controls (UISlider, UIButton, UIEventListener), EventDelegate and NGUITools.AddChild.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// A call to a method, kept with its target. A copy made by Instantiate calls the copy's component when the target lay in the copied hierarchy.
+/// A call to a method. Instantiate rebinds a copy to the copied component when the method's object lay in the copied hierarchy.
 /// </summary>
 public class EventDelegate : ICopyRemap {
 	public delegate void Callback();
 
-	readonly object mTarget;
-	readonly MethodInfo mMethod;
-	readonly Callback mCallback;
+	readonly Callback callback;
 
 	public EventDelegate(Callback call) {
-		mCallback = call;
-		mTarget = call.Target;
-		mMethod = call.Method;
-	}
-
-	public EventDelegate(MonoBehaviour target, string methodName) : this(target, Find(target, methodName)) {
-	}
-
-	EventDelegate(object target, MethodInfo method) {
-		mTarget = target;
-		mMethod = method;
-		if (method == null)
-			Debug.LogError("EventDelegate: no method to call on " + target);
-		else
-			mCallback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), target, method);
-	}
-
-	static MethodInfo Find(MonoBehaviour target, string methodName) {
-		for (System.Type t = target.GetType(); t != null; t = t.BaseType) {
-			MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
-			if (m != null)
-				return m;
-		}
-		return null;
-	}
-
-	public object target {
-		get { return mTarget; }
-	}
-
-	public string methodName {
-		get { return mMethod != null ? mMethod.Name : null; }
+		callback = call;
 	}
 
 	/// <summary>
-	/// Calls the method, unless its target has been destroyed.
+	/// Calls the method, unless its object has been destroyed.
 	/// </summary>
 	public void Execute() {
-		UnityEngine.Object o = mTarget as UnityEngine.Object;
-		if (mCallback == null || ((object)o != null && o == null))
-			return;
-		mCallback();
+		UnityEngine.Object target = callback.Target as UnityEngine.Object;
+		if ((object)target == null || target)
+			callback();
 	}
 
 	public static void Execute(List<EventDelegate> list) {
-		if (list == null)
-			return;
-		for (int i = 0; i < list.Count; i++)
-			if (list[i] != null)
-				list[i].Execute();
+		foreach (EventDelegate d in list.ToArray())
+			d.Execute();
 	}
 
 	public object CopyRemapped(System.Func<UnityEngine.Object, UnityEngine.Object> map) {
-		UnityEngine.Object o = mTarget as UnityEngine.Object;
-		if ((object)o == null || mMethod == null)
-			return this;
-		UnityEngine.Object n = map(o);
-		if ((object)n == null || ReferenceEquals(n, o))
-			return this;
-		return new EventDelegate(n, mMethod);
-	}
-
-	public override bool Equals(object obj) {
-		EventDelegate d = obj as EventDelegate;
-		return d != null && ReferenceEquals(d.mTarget, mTarget) && d.mMethod == mMethod;
-	}
-
-	public override int GetHashCode() {
-		return mMethod != null ? mMethod.GetHashCode() : 0;
+		UnityEngine.Object target = callback.Target as UnityEngine.Object;
+		UnityEngine.Object copy = (object)target == null ? null : map(target);
+		return ReferenceEquals(copy, target) ? this : new EventDelegate((Callback)System.Delegate.CreateDelegate(typeof(Callback), copy, callback.Method));
 	}
 }
 

@@ -104,7 +104,7 @@ public static class NGUIHost {
 	}
 
 	/// <summary>
-	/// What is on show, one line each: every visible widget (path, label/sprite/texture, fill, alpha, colour, world position), every active slider, then every playing sound.
+	/// What is on show, one line each: every visible widget on the screen (path, label/sprite/texture, fill, alpha, colour, world position), every active slider, then every playing sound.
 	/// </summary>
 	public static string Screen() {
 		StringBuilder sb = new StringBuilder();
@@ -137,7 +137,8 @@ public static class NGUIHost {
 		else
 			return;
 		float alpha = EffectiveAlpha(w);
-		if (alpha <= 0f)
+		Vector3 p = w.transform.position;
+		if (alpha <= 0f || Mathf.Abs(p.x) > UnityEngine.Screen.width / 2 || Mathf.Abs(p.y) > UnityEngine.Screen.height / 2)
 			return;
 		sb.Append(PathOf(w.transform)).Append(' ').Append(what);
 		if (alpha < 1f)
@@ -145,7 +146,6 @@ public static class NGUIHost {
 		Color c = w.color;
 		if (c.r != 1f || c.g != 1f || c.b != 1f)
 			sb.Append(" color (").Append(F(c.r)).Append(',').Append(F(c.g)).Append(',').Append(F(c.b)).Append(')');
-		Vector3 p = w.transform.position;
 		sb.Append(" at (").Append(Mathf.RoundToInt(p.x)).Append(", ").Append(Mathf.RoundToInt(p.y)).Append(")\n");
 	}
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Moves a factor from 0 to 1 (or back) over duration seconds after delay, and applies the value at that factor.
-/// As in NGUI, enabling a tween plays it in its current direction; a Once tween switches itself off at the end and runs onFinished.
+/// Moves its value from "from" (0) to "to" (1) over duration seconds, once its delay has passed since it was switched on.
+/// Switching it on plays it in its direction; a Once tween stops at its end, switches itself off and runs onFinished.
 /// </summary>
 public abstract class UITweener : MonoBehaviour {
 	public enum Style { Once, Loop, PingPong }
@@ -14,128 +14,74 @@ public abstract class UITweener : MonoBehaviour {
 	/// </summary>
 	public static UITweener current;
 
-	public AnimationCurve animationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+	/// <summary>
+	/// Linear when it has no key.
+	/// </summary>
+	public AnimationCurve animationCurve = new AnimationCurve();
 	public Style style = Style.Once;
 	public float delay = 0f;
 	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	bool mStarted = false;
-	float mStartTime = 0f;
-	float mDuration = 0f;
-	float mAmountPerDelta = 1000f;
-	float mFactor = 0f;
+	float position;
+	int direction = 1;
+	float movesAt = -1f;
 
-	/// <summary>
-	/// The factor's change a second, signed by the direction.
-	/// </summary>
-	float amountPerDelta {
-		get {
-			if (mDuration != duration) {
-				mDuration = duration;
-				mAmountPerDelta = Mathf.Abs(duration > 0f ? 1f / duration : 1000f) * (mAmountPerDelta < 0f ? -1f : 1f);
-			}
-			return mAmountPerDelta;
-		}
-	}
-
-	public float tweenFactor {
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
+	void OnEnable() {
+		movesAt = -1f;
 	}
 
 	void Update() {
-		if (!mStarted) {
-			mStarted = true;
-			mStartTime = Time.time + delay;
-		}
-		if (Time.time < mStartTime)
+		if (movesAt < 0f)
+			movesAt = Time.time + delay;
+		if (Time.time < movesAt)
 			return;
-		mFactor += amountPerDelta * Time.deltaTime;
-		if (style == Style.Loop) {
-			if (mFactor > 1f)
-				mFactor -= Mathf.FloorToInt(mFactor);
+		position += direction * (duration > 0f ? Time.deltaTime / duration : 1f);
+		if (position <= 1f && position >= 0f) {
+			Apply();
+			return;
 		}
+		if (style == Style.Loop)
+			position -= direction;
 		else if (style == Style.PingPong) {
-			if (mFactor > 1f) {
-				mFactor = 1f - (mFactor - Mathf.FloorToInt(mFactor));
-				mAmountPerDelta = -mAmountPerDelta;
-			}
-			else if (mFactor < 0f) {
-				mFactor = -mFactor;
-				mFactor -= Mathf.FloorToInt(mFactor);
-				mAmountPerDelta = -mAmountPerDelta;
-			}
+			position = direction > 0 ? 2f - position : -position;
+			direction = -direction;
 		}
-		if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f)) {
-			mFactor = Mathf.Clamp01(mFactor);
-			Sample(mFactor, true);
+		else {
+			position = Mathf.Clamp01(position);
+			Apply();
 			enabled = false;
-			Finish();
+			current = this;
+			EventDelegate.Execute(onFinished);
+			current = null;
+			return;
 		}
-		else
-			Sample(mFactor, false);
+		Apply();
 	}
 
-	/// <summary>
-	/// Runs onFinished with current set; the delegates stay for the next end, each once, as NGUI keeps them.
-	/// </summary>
-	void Finish() {
-		UITweener before = current;
-		current = this;
-		List<EventDelegate> list = onFinished;
-		onFinished = new List<EventDelegate>();
-		EventDelegate.Execute(list);
-		foreach (EventDelegate d in list)
-			if (d != null && !onFinished.Contains(d))
-				onFinished.Add(d);
-		current = before;
+	void Apply() {
+		OnUpdate(animationCurve != null ? animationCurve.Evaluate(position) : position);
 	}
 
-	void OnDisable() {
-		mStarted = false;
-	}
-
-	public void Sample(float factor, bool isFinished) {
-		float val = Mathf.Clamp01(factor);
-		OnUpdate(animationCurve != null ? animationCurve.Evaluate(val) : val, isFinished);
-	}
-
-	protected abstract void OnUpdate(float factor, bool isFinished);
+	protected abstract void OnUpdate(float factor);
 
 	public void PlayForward() {
-		Play(true);
+		direction = 1;
+		enabled = true;
 	}
 
 	public void PlayReverse() {
-		Play(false);
-	}
-
-	/// <summary>
-	/// Sets the direction and switches the tween on; it moves from where its factor is.
-	/// </summary>
-	public void Play(bool forward) {
-		mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		if (!forward)
-			mAmountPerDelta = -mAmountPerDelta;
+		direction = -1;
 		enabled = true;
 	}
 
 	/// <summary>
-	/// Puts the factor at the start of the current direction, applies it and restarts the delay.
+	/// Puts the value back at the start of its direction and waits out the delay again.
 	/// </summary>
 	public void ResetToBeginning() {
-		mStarted = false;
-		mFactor = amountPerDelta < 0f ? 1f : 0f;
-		Sample(mFactor, false);
-	}
-
-	public void Toggle() {
-		if (mFactor > 0f)
-			mAmountPerDelta = -amountPerDelta;
-		else
-			mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		enabled = true;
+		position = direction > 0 ? 0f : 1f;
+		movesAt = -1f;
+		Apply();
 	}
 }
 
@@ -148,7 +94,7 @@ public class TweenPosition : UITweener {
 		set { transform.localPosition = value; }
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished) {
+	protected override void OnUpdate(float factor) {
 		value = from * (1f - factor) + to * factor;
 	}
 
@@ -178,7 +124,7 @@ public class TweenAlpha : UITweener {
 		}
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished) {
+	protected override void OnUpdate(float factor) {
 		value = Mathf.Lerp(from, to, factor);
 	}
 }
@@ -192,7 +138,7 @@ public class TweenScale : UITweener {
 		set { transform.localScale = value; }
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished) {
+	protected override void OnUpdate(float factor) {
 		value = from * (1f - factor) + to * factor;
 	}
 }
@@ -218,7 +164,7 @@ public class TweenColor : UITweener {
 		}
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished) {
+	protected override void OnUpdate(float factor) {
 		value = Color.Lerp(from, to, factor);
 	}
 }
@@ -235,7 +181,7 @@ public class TweenRotation : UITweener {
 		set { transform.localRotation = value; }
 	}
 
-	protected override void OnUpdate(float factor, bool isFinished) {
+	protected override void OnUpdate(float factor) {
 		value = Quaternion.Euler(Mathf.Lerp(from.x, to.x, factor), Mathf.Lerp(from.y, to.y, factor), Mathf.Lerp(from.z, to.z, factor));
 	}
 }

@@ -42,15 +42,12 @@ public class UIWidget : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Places the widget (centre pivot) on the rectangle x, y, width, height of its parent's space.
+	/// Places the widget, centred, on the rectangle x, y, width, height of its parent's space.
 	/// </summary>
 	public void SetRect(float x, float y, float width, float height) {
-		Vector3 pos = transform.localPosition;
-		pos.x = Mathf.FloorToInt(x + width * 0.5f + 0.5f);
-		pos.y = Mathf.FloorToInt(y + height * 0.5f + 0.5f);
-		transform.localPosition = pos;
-		this.width = Mathf.FloorToInt(width + 0.5f);
-		this.height = Mathf.FloorToInt(height + 0.5f);
+		transform.localPosition = new Vector3(x + width / 2, y + height / 2, transform.localPosition.z);
+		this.width = (int)width;
+		this.height = (int)height;
 	}
 
 	public virtual void MakePixelPerfect() {
@@ -82,14 +79,14 @@ public class UISprite : UIBasicSprite {
 	public string spriteName;
 
 	/// <summary>
-	/// Takes the size of the sprite's data in the atlas, padding included (tiled sprites keep theirs).
+	/// Takes the size of the sprite's data in the atlas.
 	/// </summary>
 	public override void MakePixelPerfect() {
 		UISpriteData sp = atlas != null ? atlas.GetSprite(spriteName) : null;
-		if (sp == null || type == Type.Tiled)
-			return;
-		width = sp.width + sp.paddingLeft + sp.paddingRight;
-		height = sp.height + sp.paddingTop + sp.paddingBottom;
+		if (sp != null) {
+			width = sp.width;
+			height = sp.height;
+		}
 	}
 }
 
