@@ -136,11 +136,13 @@ public class ElementsSpawner : MonoBehaviour {
 			
 		if (checkCondition(element.GetField("condition").str) == false)
 			{
-				// A missing item still keeps the click so it can show the needed key.
+				// A missing item still keeps the click so it can show the needed key; a closed path takes none.
 				if(element.GetField("condition").str.Contains("item."))
 				{
 					UIEventListener.Get(tmpGo).onClick = gotoAction;
 				}
+				else
+					UIEventListener.Get(tmpGo).onClick = null;
 				Object.Destroy(tmpGo.GetComponent<UISprite>());
 			}
 			else 

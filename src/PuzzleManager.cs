@@ -532,6 +532,8 @@ public class PuzzleManager : MiniGameManager {
 				return;
 			}
 
+			finished = true;
+
 			AudioManager.Instance.Stop("MSC_PuzzleChrono01");
 			AudioManager.Instance.Stop("MSC_Puzzle01");
 

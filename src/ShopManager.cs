@@ -80,7 +80,7 @@ public class ShopManager {
             ShopItem s = new ShopItem();
             s.id = sku.productId;
             Debug.Log("Sku price : " + sku.productId + " ;" + sku.price);
-            s.price = float.Parse(cleanNumber(sku.price));
+            s.price = float.Parse(cleanNumber(sku.price), System.Globalization.CultureInfo.InvariantCulture);
             s.currency = getCurrencyInString(sku.price);
             item.Add("premium", s);
         }

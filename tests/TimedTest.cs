@@ -1,0 +1,38 @@
+// Job 6: a timed level's clock counts down, red and ticking in the last 10 s; time out explodes the grid and costs a life, unless it is done.
+using UnityEngine;
+using Xunit;
+
+public class TimedTest : PuzzleGame {
+	[Fact]
+	public void TheClockRunsOutExplodesTheGridAndCostsALife() {
+		OpenPuzzle("02_Chrono");
+		Assert.Matches("Clock/Time label \"59\\.\\d\" at", Screen);
+		Do("wait 51");
+		Assert.Matches("Clock/Time label \"8\\.\\d\" color \\(1\\.00,0\\.8\\d,0\\.8\\d\\)", Screen);
+		Assert.Contains("sound FXS_Clock_Ticking", Screen);
+		Do("wait 9.5");
+		Assert.Contains("Background texture 02_chrono color (0.00,0.00,0.00)", Screen);
+		Assert.Matches("MainGrid/\\d sprite \\d alpha", Screen);
+		Do("wait 3");
+		Assert.DoesNotContain("MainGrid/", Screen);
+		Assert.Contains("ReplayButton", Screen);
+		Assert.DoesNotContain("NextButton", Screen);
+		Assert.Equal(4, Lives());
+		Restart();
+		Assert.Equal(4, Game.RemainingLife);
+	}
+
+	[Fact]
+	public void AGridDoneWhenTheTimeRunsOutIsOneWin() {
+		OpenPuzzle("02_Chrono");
+		Do("wait 51");
+		// the last move draws 51: a MalusTime, whose 10 s take the time out
+		Win(13);
+		Do("click MalusTime", "wait 4");
+		Assert.Contains("HighScore label \"" + (int)Puzzle.Score + "\"", Screen);
+		Assert.Contains("NextButton", Screen);
+		Assert.Equal(5, Game.RemainingLife);
+		Assert.Equal(1, Game.NbPuzzle);
+		Assert.Equal((int)Puzzle.Score, Game.TotalPoints);
+	}
+}
