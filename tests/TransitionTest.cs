@@ -54,7 +54,7 @@ public class TransitionTest : GameTest {
 		Game.NextJson = "menu";
 		Game.goTo(2);
 		Do("wait 0.4");
-		Assert.Equal(180, GameObject.Find("Transition").transform.eulerAngles.y, 2);
+		Assert.Equal(180, GameObject.Find("Transition").transform.rotation.eulerAngles.y, 2);
 		Assert.Equal("RGBA(0.40, 0.70, 1.00, 1.00)", Background);
 		Do("wait 3");
 		Assert.Equal(0, Application.loadedLevel);

@@ -1,4 +1,4 @@
-// Stand-in for the NGUI interface library: the layouts UIGrid (fixed cells) and UITable (cells sized by their widgets).
+// Stand-in for the NGUI interface library: the layouts UIGrid (fixed cells) and UITable (a row of cells sized by their widgets).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -39,13 +39,9 @@ public class UIGrid : MonoBehaviour {
 }
 
 public class UITable : MonoBehaviour {
-	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
+	public enum Sorting { None, Alphabetic }
 
 	public Sorting sorting = Sorting.None;
-	/// <summary>
-	/// Cells a row; 0 puts every child on one row.
-	/// </summary>
-	public int columns = 0;
 	public bool repositionNow = false;
 
 	void Update() {
@@ -56,31 +52,18 @@ public class UITable : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Sorts the active children and puts them side by side, each cell as large as the child's widget, rows going down.
+	/// Puts the active children side by side in a row, sorted, each cell as wide as the child's widget.
 	/// </summary>
 	public void Reposition() {
 		IEnumerable<Transform> children = transform.Cast<Transform>().Where(t => t.gameObject.activeSelf);
 		if (sorting == Sorting.Alphabetic)
 			children = children.OrderBy(t => t.name, System.StringComparer.Ordinal);
-		else if (sorting == Sorting.Horizontal)
-			children = children.OrderBy(t => t.localPosition.x);
-		else if (sorting == Sorting.Vertical)
-			children = children.OrderBy(t => -t.localPosition.y);
-		float x = 0f, y = 0f, rowHeight = 0f;
-		int i = 0;
+		float x = 0f;
 		foreach (Transform t in children.ToList()) {
-			if (columns > 0 && i > 0 && i % columns == 0) {
-				x = 0f;
-				y -= rowHeight;
-				rowHeight = 0f;
-			}
-			UIWidget w = t.GetComponent<UIWidget>() ?? t.GetComponentInChildren<UIWidget>();
-			float cw = w != null ? w.width : 0f;
-			float ch = w != null ? w.height : 0f;
-			t.localPosition = new Vector3(x + cw * 0.5f, y - ch * 0.5f, t.localPosition.z);
-			x += cw;
-			rowHeight = Mathf.Max(rowHeight, ch);
-			i++;
+			UIWidget w = t.GetComponent<UIWidget>();
+			float width = w != null ? w.width : 0f;
+			t.localPosition = new Vector3(x + width / 2, 0f, t.localPosition.z);
+			x += width;
 		}
 	}
 }

@@ -77,10 +77,6 @@ namespace UnityEngine {
 			startTime = EngineHost.now;
 		}
 
-		public void Stop() {
-			startTime = EngineHost.now - startDelay - duration;
-		}
-
 		public bool IsAlive() {
 			if (startTime < 0)
 				Play();
@@ -136,10 +132,6 @@ namespace UnityEngine {
 		}
 
 		public void Stop() {
-			playedAt = -1;
-		}
-
-		public void Pause() {
 			playedAt = -1;
 		}
 	}

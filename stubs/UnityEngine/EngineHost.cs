@@ -51,7 +51,6 @@ namespace UnityEngine {
 			public MonoBehaviour target;
 			public string method;
 			public double due;
-			public float repeat;
 		}
 
 		public static IEnumerable<GameObject> Roots {
@@ -97,10 +96,7 @@ namespace UnityEngine {
 					Call(b, message);
 			foreach (Invocation i in invokes.ToArray())
 				if (i.due <= now + 1e-6 && invokes.Contains(i)) {
-					if (i.repeat < 0)
-						invokes.Remove(i);
-					else
-						i.due += i.repeat;
+					invokes.Remove(i);
 					if (!i.target.destroyed)
 						Call(i.target, i.method);
 				}
@@ -308,7 +304,6 @@ namespace UnityEngine {
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			copy.SetActive(source.activeSelf);
-			copy.layer = source.layer;
 			foreach (Component c in source.components)
 				if (!(c is Transform) && !c.destroyed) {
 					Component n = (Component)Activator.CreateInstance(c.GetType(), true);
@@ -387,8 +382,8 @@ namespace UnityEngine {
 
 		// ---- Invoke ----
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat) {
-			invokes.Add(new Invocation { target = target, method = method, due = now + time, repeat = repeat });
+		internal static void AddInvoke(MonoBehaviour target, string method, float time) {
+			invokes.Add(new Invocation { target = target, method = method, due = now + time });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour target, string method) {

@@ -69,18 +69,6 @@ namespace UnityEngine {
 			return EngineHost.Copy(original);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			Object copy = EngineHost.Copy(original);
-			GameObject go = copy as GameObject ?? ((Component)copy).gameObject;
-			go.transform.position = position;
-			go.transform.rotation = rotation;
-			return copy;
-		}
-
-		public static T Instantiate<T>(T original) where T : Object {
-			return (T)EngineHost.Copy(original);
-		}
-
 		public static T FindObjectOfType<T>() where T : Object {
 			return (T)FindObjectOfType(typeof(T));
 		}
@@ -100,9 +88,6 @@ namespace UnityEngine {
 		internal bool keep;
 		bool m_active = true;
 		readonly Transform m_transform;
-
-		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") {
 		}
@@ -177,17 +162,16 @@ namespace UnityEngine {
 			return components.Where(c => !c.destroyed).OfType<T>().ToArray();
 		}
 
+		/// <summary>
+		/// The first T of this object or its active descendants.
+		/// </summary>
 		public T GetComponentInChildren<T>() where T : Component {
-			return GetComponentsInChildren<T>().FirstOrDefault();
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component {
 			List<T> found = new List<T>();
 			EngineHost.Walk(this, go => {
-				if (includeInactive || go.activeInHierarchy)
+				if (go.activeInHierarchy)
 					found.AddRange(go.GetComponents<T>());
 			});
-			return found.ToArray();
+			return found.FirstOrDefault();
 		}
 
 		public Renderer renderer {
@@ -224,10 +208,6 @@ namespace UnityEngine {
 			if (received == 0 && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) {
-			SendMessage(methodName, null, options);
-		}
 	}
 
 	public class Component : Object {
@@ -252,28 +232,12 @@ namespace UnityEngine {
 			}
 		}
 
-		public string tag {
-			get { return gameObject.tag; }
-		}
-
 		public T GetComponent<T>() where T : Component {
 			return gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type) {
-			return gameObject.GetComponent(type);
-		}
-
-		public T[] GetComponents<T>() where T : Component {
-			return gameObject.GetComponents<T>();
-		}
-
 		public T GetComponentInChildren<T>() where T : Component {
 			return gameObject.GetComponentInChildren<T>();
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component {
-			return gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
 		public Renderer renderer {
@@ -282,12 +246,7 @@ namespace UnityEngine {
 
 		public Collider collider {
 			get { return gameObject.collider; }
-		}
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			gameObject.SendMessage(methodName, value, options);
-		}
-	}
+		}	}
 
 	public class Behaviour : Component {
 		bool m_enabled = true;
@@ -308,11 +267,7 @@ namespace UnityEngine {
 		internal bool started;
 
 		public void Invoke(string methodName, float time) {
-			EngineHost.AddInvoke(this, methodName, time, -1);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate) {
-			EngineHost.AddInvoke(this, methodName, time, repeatRate);
+			EngineHost.AddInvoke(this, methodName, time);
 		}
 
 		public void CancelInvoke() {
@@ -331,8 +286,8 @@ namespace UnityEngine {
 			return EngineHost.StartCoroutine(this, routine, null);
 		}
 
-		public Coroutine StartCoroutine(string methodName, object value = null) {
-			IEnumerator routine = (IEnumerator)EngineHost.Method(GetType(), methodName, value != null).Invoke(this, value != null ? new object[] { value } : null);
+		public Coroutine StartCoroutine(string methodName) {
+			IEnumerator routine = (IEnumerator)EngineHost.Method(GetType(), methodName, false).Invoke(this, null);
 			return EngineHost.StartCoroutine(this, routine, methodName);
 		}
 
@@ -340,13 +295,6 @@ namespace UnityEngine {
 			EngineHost.StopCoroutines(this, methodName);
 		}
 
-		public void StopAllCoroutines() {
-			EngineHost.StopCoroutines(this, null);
-		}
-
-		public static void print(object message) {
-			Debug.Log(message);
-		}
 	}
 
 	public class Transform : Component, IEnumerable {
@@ -408,10 +356,6 @@ namespace UnityEngine {
 			return Find(name);
 		}
 
-		public bool IsChildOf(Transform other) {
-			return this == other || (m_parent != null && m_parent.IsChildOf(other));
-		}
-
 		public IEnumerator GetEnumerator() {
 			return children.ToArray().GetEnumerator();
 		}
@@ -427,16 +371,6 @@ namespace UnityEngine {
 		public Quaternion rotation {
 			get { return localRotation; }
 			set { localRotation = value; }
-		}
-
-		public Vector3 eulerAngles {
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles {
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
 		}
 	}
 

@@ -33,8 +33,6 @@ namespace UnityEngine {
 
 		public static int loadedLevel;
 
-		public static event Action<string, string, LogType> logMessageReceived;
-
 		public static void LoadLevel(int index) {
 			EngineHost.LoadLevel(index);
 		}
@@ -44,21 +42,12 @@ namespace UnityEngine {
 			string name = culture.TwoLetterISOLanguageName == "iv" ? string.Empty : new CultureInfo(culture.TwoLetterISOLanguageName).EnglishName;
 			return Enum.TryParse(name, out language) ? language : SystemLanguage.Unknown;
 		}
-
-		internal static void Log(string message, LogType type) {
-			if (logMessageReceived != null)
-				logMessageReceived(message, string.Empty, type);
-		}
 	}
 
 	public enum SystemLanguage {
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German,
 		Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian,
 		Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown
-	}
-
-	public enum LogType {
-		Error, Assert, Warning, Log, Exception
 	}
 
 	public static class Time {
@@ -70,14 +59,6 @@ namespace UnityEngine {
 
 		public static float deltaTime {
 			get { return EngineHost.FrameTime; }
-		}
-
-		public static float fixedDeltaTime {
-			get { return EngineHost.FrameTime; }
-		}
-
-		public static int frameCount {
-			get { return EngineHost.frameCount; }
 		}
 	}
 
@@ -93,8 +74,6 @@ namespace UnityEngine {
 	public static class Input {
 		static bool mouseWanted, mouseHeld, mouseDown, mouseUp;
 		static readonly HashSet<KeyCode> wanted = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-
-		public static Vector3 mousePosition;
 
 		public static void SetMouseButton(bool isHeld) {
 			mouseWanted = isHeld;
@@ -133,10 +112,6 @@ namespace UnityEngine {
 			return button == 0 && mouseUp;
 		}
 
-		public static bool GetMouseButton(int button) {
-			return button == 0 && mouseHeld;
-		}
-
 		public static bool GetKeyDown(KeyCode key) {
 			return down.Contains(key);
 		}
@@ -153,22 +128,14 @@ namespace UnityEngine {
 	public static class Debug {
 		public static void Log(object message, Object context = null) {
 			Console.WriteLine(message);
-			Application.Log(message + string.Empty, LogType.Log);
-		}
-
-		public static void LogWarning(object message, Object context = null) {
-			Console.WriteLine("Warning: " + message);
-			Application.Log(message + string.Empty, LogType.Warning);
 		}
 
 		public static void LogError(object message, Object context = null) {
 			Console.WriteLine("Error: " + message);
-			Application.Log(message + string.Empty, LogType.Error);
 		}
 
 		public static void LogException(Exception exception) {
 			Console.WriteLine("Exception: " + exception);
-			Application.Log(exception.ToString(), LogType.Exception);
 		}
 	}
 
@@ -190,10 +157,6 @@ namespace UnityEngine {
 
 		public static float Range(float min, float max) {
 			return min + (float)rng.NextDouble() * (max - min);
-		}
-
-		public static int Range(int min, int max) {
-			return max <= min ? min : rng.Next(min, max);
 		}
 	}
 
@@ -271,14 +234,6 @@ namespace UnityEngine {
 			Set(key, value);
 		}
 
-		public static bool HasKey(string key) {
-			return values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key) {
-			values.Remove(key);
-			Save();
-		}
 	}
 
 	/// <summary>
@@ -305,20 +260,12 @@ namespace UnityEngine {
 			return Load(path) as T;
 		}
 
-		public static Object Load(string path, Type type) {
-			Object o = Load(path);
-			return type.IsInstanceOfType(o) ? o : null;
-		}
-
 		public static void UnloadAsset(Object assetToUnload) {
 			assetToUnload.destroyed = true;
 		}
 	}
 
-	public class YieldInstruction {
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal readonly float seconds;
 
 		public WaitForSeconds(float seconds) {
@@ -329,7 +276,7 @@ namespace UnityEngine {
 	/// <summary>
 	/// A request: a path (with or without file://) is read from disk at once, an http(s) address by a real request.
 	/// </summary>
-	public class WWW : IDisposable {
+	public class WWW {
 		static readonly HttpClient client = new HttpClient();
 		readonly Task<byte[]> request;
 		byte[] m_bytes;
@@ -386,9 +333,6 @@ namespace UnityEngine {
 				return m_assetBundle;
 			}
 		}
-
-		public void Dispose() {
-		}
 	}
 
 	/// <summary>
@@ -429,10 +373,7 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HeaderAttribute : Attribute {
-		public readonly string header;
-
 		public HeaderAttribute(string header) {
-			this.header = header;
 		}
 	}
 

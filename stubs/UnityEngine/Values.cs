@@ -12,18 +12,6 @@ namespace UnityEngine {
 			this.y = y;
 		}
 
-		public static Vector2 zero {
-			get { return new Vector2(0, 0); }
-		}
-
-		public static implicit operator Vector3(Vector2 v) {
-			return new Vector3(v.x, v.y, 0);
-		}
-
-		public static implicit operator Vector2(Vector3 v) {
-			return new Vector2(v.x, v.y);
-		}
-
 		public override string ToString() {
 			return string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0})", x, y);
 		}
@@ -54,16 +42,8 @@ namespace UnityEngine {
 			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		}
 
-		public static Vector3 operator -(Vector3 a) {
-			return new Vector3(-a.x, -a.y, -a.z);
-		}
-
 		public static Vector3 operator *(Vector3 a, float d) {
 			return new Vector3(a.x * d, a.y * d, a.z * d);
-		}
-
-		public static Vector3 operator *(float d, Vector3 a) {
-			return a * d;
 		}
 
 		public static Vector3 operator /(Vector3 a, float d) {
@@ -90,15 +70,7 @@ namespace UnityEngine {
 			get { return x * x + y * y + z * z; }
 		}
 
-		public float magnitude {
-			get { return (float)Math.Sqrt(sqrMagnitude); }
-		}
-
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) {
-			return a + (b - a) * t;
-		}
-
-		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) {
 			return a + (b - a) * t;
 		}
 
@@ -145,9 +117,7 @@ namespace UnityEngine {
 		public static Color black { get { return new Color(0, 0, 0); } }
 		public static Color red { get { return new Color(1, 0, 0); } }
 		public static Color green { get { return new Color(0, 1, 0); } }
-		public static Color blue { get { return new Color(0, 0, 1); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
 		public static Color operator +(Color x, Color y) {
 			return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
@@ -159,10 +129,6 @@ namespace UnityEngine {
 
 		public static Color operator *(Color x, float d) {
 			return new Color(x.r * d, x.g * d, x.b * d, x.a * d);
-		}
-
-		public static Color operator *(float d, Color x) {
-			return x * d;
 		}
 
 		public static bool operator ==(Color x, Color y) {
@@ -249,11 +215,6 @@ namespace UnityEngine {
 			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 		}
 
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-			float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, slope), new Keyframe(timeEnd, valueEnd, slope, 0));
-		}
-
 		public float Evaluate(float time) {
 			if (keys == null || keys.Length == 0)
 				return time;
@@ -278,24 +239,12 @@ namespace UnityEngine {
 			return value < 0 ? 0 : value > 1 ? 1 : value;
 		}
 
-		public static float Clamp(float value, float min, float max) {
-			return value < min ? min : value > max ? max : value;
-		}
-
-		public static int Clamp(int value, int min, int max) {
-			return value < min ? min : value > max ? max : value;
-		}
-
 		public static float Lerp(float a, float b, float t) {
 			return a + (b - a) * Clamp01(t);
 		}
 
 		public static float Abs(float f) {
 			return Math.Abs(f);
-		}
-
-		public static float Min(float a, float b) {
-			return Math.Min(a, b);
 		}
 
 		public static float Max(float a, float b) {
@@ -306,17 +255,5 @@ namespace UnityEngine {
 			return (int)Math.Round(f);
 		}
 
-		public static int FloorToInt(float f) {
-			return (int)Math.Floor(f);
-		}
-
-		public static float Repeat(float t, float length) {
-			return t - (float)Math.Floor(t / length) * length;
-		}
-
-		public static float PingPong(float t, float length) {
-			t = Repeat(t, length * 2);
-			return length - Math.Abs(t - length);
-		}
 	}
 }
