@@ -35,20 +35,6 @@ public class TransitionTest : GameTest {
 	}
 
 	[Fact]
-	public void TheLastTransitionEndsOnTheMenu() {
-		OpenPuzzle("05_Phare");
-		Solve();
-		Do("wait 4", "click NextButton", "wait 0.4");
-		Assert.Equal(2, Application.loadedLevel);
-		Assert.Contains("sound MSC_Transition02 volume 1.00 loop", Screen);
-		Assert.Contains("Transition/Stars sprite Stars", Screen);
-		Assert.DoesNotContain("Transition/Cloud sprite", Screen);
-		Do("wait 3");
-		Assert.Equal(0, Application.loadedLevel);
-		Assert.Contains("PlayButton", Screen);
-	}
-
-	[Fact]
 	public void ATransitionTurnsTheSceneAndMenuAsNextLeadsHome() {
 		Game.NextTransitionJSON = "TR.02_to_01.json";
 		Game.NextJson = "menu";

@@ -144,28 +144,14 @@ public class TweenScale : UITweener {
 }
 
 /// <summary>
-/// Colours the UIWidget of its object; without one the colour is only kept in value.
+/// Colours the UIWidget of its object.
 /// </summary>
 public class TweenColor : UITweener {
 	public Color from = Color.white;
 	public Color to = Color.white;
-	Color mValue = Color.white;
-
-	public Color value {
-		get {
-			UIWidget w = GetComponent<UIWidget>();
-			return w != null ? w.color : mValue;
-		}
-		set {
-			mValue = value;
-			UIWidget w = GetComponent<UIWidget>();
-			if (w != null)
-				w.color = value;
-		}
-	}
 
 	protected override void OnUpdate(float factor) {
-		value = Color.Lerp(from, to, factor);
+		GetComponent<UIWidget>().color = Color.Lerp(from, to, factor);
 	}
 }
 
