@@ -50,8 +50,9 @@ public class PathsTest : GameTest {
 	[InlineData(true)]
 	[InlineData(false)]
 	public void APathOutsideTheLitePuzzlesOpensTheBuyScreen(bool lite) {
+		if (!lite)
+			GoogleIABManager.ReportPurchase("premium");
 		WinThenNext("01_Plage");
-		GameManager.isLite = lite;
 		Do("click Puzzle.06_Volcan", "wait 0.1");
 		Assert.Equal(lite, Object.FindObjectsOfType<ParticleSystem>().Any(p => p.name.StartsWith("Blocked")));
 		Do("wait 2.7");
