@@ -234,9 +234,9 @@ public static class Scenes {
 		puzzle.highScore.gameObject.AddComponent<LabelScore>().duration = 1.5;
 		puzzle.replayButton = Button("ReplayButton", scoreBig, -300, -300);
 		puzzle.nextButton = Button("NextButton", scoreBig, 300, -300);
-		puzzle.DieButton = Button("DieButton", scoreBig, 0, -500);
-		puzzle.OutOfLifeStuff = Label("OutOfLife", scoreBig, "No life left", 0, -150).gameObject;
-		puzzle.OutOfLifeStuff.SetActive(false);
+		puzzle.OutOfLifeStuff = Obj("OutOfLife", scoreBig, 0, -150, false);
+		Label("Text", puzzle.OutOfLifeStuff, "No life left");
+		puzzle.DieButton = Button("DieButton", puzzle.OutOfLifeStuff, 0, -350);
 
 		puzzle.HelpButton = Button("HelpButton", root, 900, -600);
 		puzzle.HelpButton.AddComponent<UIButton>();

@@ -14,7 +14,7 @@ public class ProgressionTest : GameTest {
 	[Fact]
 	public void WithNoLifeLeftAReplayCosts5000Points() {
 		FailWithNoLife(5000);
-		Assert.Contains("OutOfLife label \"No life left\"", Screen);
+		Assert.Contains("OutOfLife/Text label \"No life left\"", Screen);
 		Assert.Contains("ReplayButton sprite ReplayButton at", Screen);
 		Do("click ReplayButton", "wait 3.5");
 		Assert.Equal((0, 1), (Game.TotalPoints, Game.RemainingLife));
