@@ -3,16 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class UIGrid : MonoBehaviour {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public int maxPerLine = 0;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	/// <summary>
-	/// Lays the children out at the grid's next Update.
-	/// </summary>
+/// <summary>
+/// Lays its children out at its next Update once repositionNow is set.
+/// </summary>
+public abstract class UILayout : MonoBehaviour {
 	public bool repositionNow = false;
 
 	void Update() {
@@ -22,10 +16,21 @@ public class UIGrid : MonoBehaviour {
 		}
 	}
 
+	public abstract void Reposition();
+}
+
+public class UIGrid : UILayout {
+	public enum Arrangement { Horizontal, Vertical }
+
+	public Arrangement arrangement = Arrangement.Horizontal;
+	public int maxPerLine = 0;
+	public float cellWidth = 200f;
+	public float cellHeight = 200f;
+
 	/// <summary>
 	/// Child i goes to line i / maxPerLine, place i % maxPerLine (one line when maxPerLine is 0).
 	/// </summary>
-	public void Reposition() {
+	public override void Reposition() {
 		int i = 0;
 		foreach (Transform t in transform) {
 			int place = maxPerLine > 0 ? i % maxPerLine : i;
@@ -38,23 +43,15 @@ public class UIGrid : MonoBehaviour {
 	}
 }
 
-public class UITable : MonoBehaviour {
+public class UITable : UILayout {
 	public enum Sorting { None, Alphabetic }
 
 	public Sorting sorting = Sorting.None;
-	public bool repositionNow = false;
-
-	void Update() {
-		if (repositionNow) {
-			repositionNow = false;
-			Reposition();
-		}
-	}
 
 	/// <summary>
 	/// Puts the active children side by side in a row, sorted, each cell as wide as the child's widget.
 	/// </summary>
-	public void Reposition() {
+	public override void Reposition() {
 		IEnumerable<Transform> children = transform.Cast<Transform>().Where(t => t.gameObject.activeSelf);
 		if (sorting == Sorting.Alphabetic)
 			children = children.OrderBy(t => t.name, System.StringComparer.Ordinal);
