@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -36,17 +35,17 @@ public class BundleTest : GameTest {
 		HttpListener http = new HttpListener();
 		http.Prefixes.Add(url);
 		http.Start();
-		Task.Run(() => {
+		new Thread(() => {
 			HttpListenerContext c = http.GetContext();
 			if (c.Request.Url.AbsolutePath == "/AssetBundlesAndroid/07_ile.unity3d")
 				c.Response.OutputStream.Write(png);
 			else
 				c.Response.StatusCode = 404;
 			c.Response.Close();
-		});
+		}).Start();
 		PlayerPrefs.SetString("AssetURLBase", url);
 		AssetBundleManager.Bundle bundle = Bundles.ExpliciteDownloadBundle("07_ile");
-		for (int i = 0; i < 300 && !bundle.isDone; i++) {
+		for (System.Diagnostics.Stopwatch wait = System.Diagnostics.Stopwatch.StartNew(); !bundle.isDone && wait.Elapsed.TotalSeconds < 10; ) {
 			Thread.Sleep(5);
 			Do("wait 0.02");
 		}

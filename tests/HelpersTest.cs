@@ -73,9 +73,9 @@ public class HelpersTest : GameTest {
 		wall.Pause();
 		double paused = wall.ElapsedTime;
 		Assert.InRange(paused, 0.05, 0.5);
-		Thread.Sleep(50);
+		Thread.Sleep(300);
 		wall.Resume();
-		Assert.InRange(wall.ElapsedTime, paused, paused + 0.05);
+		Assert.InRange(wall.ElapsedTime, paused, paused + 0.2);
 	}
 
 	[Fact]

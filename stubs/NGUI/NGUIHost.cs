@@ -2,6 +2,7 @@
 // For the host (the start and the tests), not for game code.
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -62,19 +63,6 @@ public static class NGUIHost {
 		});
 	}
 
-	static IEnumerable<GameObject> SceneObjects() {
-		List<GameObject> found = new List<GameObject>();
-		foreach (GameObject root in EngineHost.Roots)
-			Add(root.transform, found);
-		return found;
-	}
-
-	static void Add(Transform t, List<GameObject> found) {
-		found.Add(t.gameObject);
-		foreach (Transform child in t)
-			Add(child, found);
-	}
-
 	static string PathOf(Transform t) {
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
@@ -84,23 +72,8 @@ public static class NGUIHost {
 	/// </summary>
 	public static GameObject Find(string path) {
 		string[] wanted = path.Trim('/').Split('/');
-		GameObject first = null;
-		foreach (GameObject go in SceneObjects()) {
-			if (!go.activeInHierarchy || !EndsWith(go.transform, wanted))
-				continue;
-			if (Touchable(go))
-				return go;
-			if (first == null)
-				first = go;
-		}
-		return first;
-	}
-
-	static bool EndsWith(Transform t, string[] path) {
-		for (int i = path.Length - 1; i >= 0; i--, t = t.parent)
-			if (t == null || t.name != path[i])
-				return false;
-		return true;
+		List<GameObject> found = EngineHost.SceneObjects().FindAll(go => go.activeInHierarchy && EngineHost.PathEndsWith(go, wanted));
+		return found.Find(Touchable) ?? found.FirstOrDefault();
 	}
 
 	/// <summary>
@@ -108,7 +81,7 @@ public static class NGUIHost {
 	/// </summary>
 	public static string Screen() {
 		StringBuilder sb = new StringBuilder();
-		foreach (GameObject go in SceneObjects()) {
+		foreach (GameObject go in EngineHost.SceneObjects()) {
 			if (!go.activeInHierarchy)
 				continue;
 			foreach (UIWidget w in go.GetComponents<UIWidget>())

@@ -169,14 +169,18 @@ namespace UnityEngine {
 			return true;
 		}
 
-		internal static IEnumerable<Object> FindAll(Type type) {
-			List<Object> found = new List<Object>();
+		/// <summary>
+		/// The live objects of the scene, each root followed by its descendants in order.
+		/// </summary>
+		internal static List<GameObject> SceneObjects() {
+			List<GameObject> found = new List<GameObject>();
 			foreach (GameObject r in Roots)
-				Walk(r, go => {
-					if (go.activeInHierarchy)
-						found.AddRange(go.components.Where(c => !c.destroyed && type.IsInstanceOfType(c)));
-				});
+				Walk(r, found.Add);
 			return found;
+		}
+
+		internal static IEnumerable<Object> FindAll(Type type) {
+			return SceneObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.components.Where(c => !c.destroyed && type.IsInstanceOfType(c))).ToArray();
 		}
 
 		internal static void ComponentAdded(Component c) {

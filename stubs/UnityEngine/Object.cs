@@ -187,16 +187,7 @@ namespace UnityEngine {
 		/// </summary>
 		public static GameObject Find(string name) {
 			string[] path = name.Trim('/').Split('/');
-			foreach (GameObject root in EngineHost.Roots) {
-				GameObject found = null;
-				EngineHost.Walk(root, go => {
-					if (found == null && go.activeInHierarchy && EngineHost.PathEndsWith(go, path))
-						found = go;
-				});
-				if (found != null)
-					return found;
-			}
-			return null;
+			return EngineHost.SceneObjects().FirstOrDefault(go => go.activeInHierarchy && EngineHost.PathEndsWith(go, path));
 		}
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
