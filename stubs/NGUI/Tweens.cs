@@ -89,17 +89,12 @@ public class TweenPosition : UITweener {
 	public Vector3 from;
 	public Vector3 to;
 
-	public Vector3 value {
-		get { return transform.localPosition; }
-		set { transform.localPosition = value; }
-	}
-
 	protected override void OnUpdate(float factor) {
-		value = from * (1f - factor) + to * factor;
+		transform.localPosition = Vector3.Lerp(from, to, factor);
 	}
 
 	public void SetStartToCurrentValue() {
-		from = value;
+		from = transform.localPosition;
 	}
 }
 
@@ -133,13 +128,8 @@ public class TweenScale : UITweener {
 	public Vector3 from = Vector3.one;
 	public Vector3 to = Vector3.one;
 
-	public Vector3 value {
-		get { return transform.localScale; }
-		set { transform.localScale = value; }
-	}
-
 	protected override void OnUpdate(float factor) {
-		value = from * (1f - factor) + to * factor;
+		transform.localScale = Vector3.Lerp(from, to, factor);
 	}
 }
 
@@ -162,12 +152,7 @@ public class TweenRotation : UITweener {
 	public Vector3 from;
 	public Vector3 to;
 
-	public Quaternion value {
-		get { return transform.localRotation; }
-		set { transform.localRotation = value; }
-	}
-
 	protected override void OnUpdate(float factor) {
-		value = Quaternion.Euler(Mathf.Lerp(from.x, to.x, factor), Mathf.Lerp(from.y, to.y, factor), Mathf.Lerp(from.z, to.z, factor));
+		transform.localRotation = Quaternion.Euler(Vector3.Lerp(from, to, factor));
 	}
 }

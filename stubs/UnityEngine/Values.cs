@@ -93,10 +93,6 @@ namespace UnityEngine {
 			return new Quaternion { angles = euler };
 		}
 
-		public static Quaternion Euler(float x, float y, float z) {
-			return Euler(new Vector3(x, y, z));
-		}
-
 		public Vector3 eulerAngles {
 			get { return angles; }
 			set { angles = value; }
