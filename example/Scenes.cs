@@ -344,5 +344,7 @@ public static class Scenes {
 		Label("BuyText", root, "Premium", 0, 300);
 		Button("BuyButton", root).AddComponent<UIButton>().onClick.Add(new EventDelegate(() => PersistantData.Instance.shopManager.Purchase("premium")));
 		Button("BackButton", root, -900, -600).AddComponent<UIButton>().onClick.Add(new EventDelegate(() => GameManager.Instance.goTo(0)));
+		ElementsSpawner.Instance.cleanElements();
+		GameManager.Instance.FadeIn();
 	}
 }

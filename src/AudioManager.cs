@@ -60,9 +60,9 @@ public class AudioManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Charge le son si besoin, puis le joue (en boucle par défaut : musiques du menu et des transitions).
+	/// Charge le son si besoin, puis le joue (en boucle par défaut : musiques du menu et des transitions) à la place des autres musiques.
 	/// </summary>
-	public void LoadAndPlay(string name, bool loop = true, bool stopOtherMusic = false) {
+	public void LoadAndPlay(string name, bool loop = true, bool stopOtherMusic = true) {
 		Play(name, loop, stopOtherMusic);
 	}
 
@@ -97,7 +97,7 @@ public class AudioManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Baisse les musiques jusqu'au silence en FadeDuration ; le prochain Play d'une musique lui rend son volume.
+	/// Baisse les musiques jusqu'au silence en FadeDuration, puis les arrête ; le prochain Play d'une musique la relance à son volume.
 	/// </summary>
 	public void FadeVolum() {
 		StopCoroutine("FadeMusic");
@@ -116,6 +116,8 @@ public class AudioManager : MonoBehaviour {
 			foreach (AudioSource source in fading)
 				source.volume = VolumeOf(source) * Mathf.Max(left, 0) / FadeDuration;
 		}
+		foreach (AudioSource source in fading)
+			source.Stop();
 	}
 
 	/// <summary>

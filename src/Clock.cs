@@ -97,6 +97,8 @@ public class Clock : MonoBehaviour {
 				timeLabel.color = Color.white;
 				Destroy (particlesInstance);
 				particlesInstance = null;
+				AudioManager.Instance.Stop("FXS_Clock_Ticking");
+				outOfTimeStarted = false;
 			}
 			
 			if (time <= 0 && IsCountDown)
@@ -125,5 +127,11 @@ public class Clock : MonoBehaviour {
 				timeLabel.text = tmpTxt.Substring(0, tmpTxt.IndexOf('.')+2);
 			}
 		}
+	}
+	
+	// The ticking stops with the clock: at time out, or when the puzzle is left.
+	void OnDestroy ()
+	{
+		AudioManager.Instance.Stop("FXS_Clock_Ticking");
 	}
 }

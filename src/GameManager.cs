@@ -69,7 +69,7 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	public string NextJson = string.Empty;
 	/// <summary>
-	/// Le fichier de la prochaine transition ("TR.X.json")
+	/// Le fichier de la prochaine transition ("TR.X.json"), vidé une fois le puzzle qui la suit chargé
 	/// </summary>
 	public string NextTransitionJSON = string.Empty;
 	/// <summary>
@@ -115,6 +115,7 @@ public class GameManager : MonoBehaviour {
 			CurrentLevel = NextJson;
 			string name = NextJson.Replace("Puzzle.", "").Replace(".json", "");
 			roundTrip = getScore(name) != -1 && !string.IsNullOrEmpty(LastPuzz);
+			NextTransitionJSON = string.Empty;
 		}
 		loadedLevel = level;
 	}

@@ -535,6 +535,7 @@ public class PuzzleManager : MiniGameManager {
 			finished = true;
 
 			AudioManager.Instance.Stop("MSC_PuzzleChrono01");
+			AudioManager.Instance.Stop("FXS_Clock_Ticking");
 			AudioManager.Instance.Stop("MSC_Puzzle01");
 
 			transform.FindChild("MainGrid").gameObject.SetActive(false);
@@ -750,10 +751,16 @@ public class PuzzleManager : MiniGameManager {
 
 		scoreBig.transform.FindChild("PointLogo").gameObject.SetActive(false);
 
-		Invoke("LaunchScore", 1.4f);
+		activateFailScreen();
 	}
 
 	public void EndGame(){
+
+		puzzleMaker.DesactiveTiles();
+
+		// A level opened with no life left ends before its countdown does.
+		CancelInvoke("countDownCB");
+		countDown.gameObject.SetActive(false);
 
 		if(puzzleMaker.IsPuzzleFinished){
 			return;
@@ -764,6 +771,7 @@ public class PuzzleManager : MiniGameManager {
 		AudioManager.Instance.Play("FXS_CatDeath02");
 
 		AudioManager.Instance.Stop("MSC_PuzzleChrono01");
+		AudioManager.Instance.Stop("FXS_Clock_Ticking");
 
 		activateFailScreen();
 	}

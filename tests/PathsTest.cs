@@ -59,6 +59,9 @@ public class PathsTest : GameTest {
 		Assert.Equal(lite ? "Puzzle.01_Plage.json" : "Puzzle.06_Volcan.json", Game.CurrentLevel);
 		Do("wait 0.4");
 		Assert.Equal(lite ? 6 : 1, Application.loadedLevel);
+		Do("wait 0.6");
+		Assert.DoesNotContain("Fader", Screen);
+		Assert.DoesNotContain("Puzzle.02_Chrono", Screen);
 	}
 
 	[Theory]

@@ -40,6 +40,7 @@ public class PickupTest : PuzzleGame {
 		Assert.Equal(lives, Lives());
 		Assert.Equal(!ended, Screen.Contains("MainGrid/"));
 		Assert.Equal(ended, Screen.Contains("ReplayButton"));
+		Assert.Equal(ended, Tiles.All(t => !t.collider.enabled));
 		Assert.DoesNotContain("NextButton", Screen);
 		Restart();
 		Assert.Equal(lives, Game.RemainingLife);

@@ -16,6 +16,8 @@ public class ProgressionTest : GameTest {
 		FailWithNoLife(5000);
 		Assert.Contains("OutOfLife/Text label \"No life left\"", Screen);
 		Assert.Contains("ReplayButton sprite ReplayButton at", Screen);
+		Assert.DoesNotContain("CountDown", Screen);
+		Assert.All(Puzzle.puzzleMaker.Tiles, t => Assert.False(t.collider.enabled));
 		Do("click ReplayButton", "wait 3.5");
 		Assert.Equal((0, 1), (Game.TotalPoints, Game.RemainingLife));
 		Assert.DoesNotContain("No life left", Screen);

@@ -24,17 +24,17 @@ public class SoundTest : GameTest {
 	}
 
 	[Fact]
-	public void LeavingFadesOnlyTheMusicUntilItIsPlayedAgain() {
+	public void AMusicTakesThePlaceOfAnotherAndLeavingFadesItOutUntilItIsPlayedAgain() {
 		AudioManager sound = AudioManager.Instance;
 		sound.Play("FXS_Meow02", true);
-		sound.LoadAndPlay("MSC_Transition01", true, true);
+		sound.LoadAndPlay("MSC_Transition01", true);
 		Assert.DoesNotContain("msc_genericlong", Screen);
 		Game.goTo(4, true);
 		Do("wait 0.25");
 		Assert.Matches("sound MSC_Transition01 volume 0\\.[45]\\d loop", Screen);
 		Assert.Contains("sound FXS_Meow02 volume 1.00 loop", Screen);
 		Do("wait 0.3");
-		Assert.Contains("sound MSC_Transition01 volume 0.00 loop", Screen);
+		Assert.DoesNotContain("MSC_Transition01", Screen);
 		sound.Play("MSC_Transition01", true);
 		sound.ChangeMusicVolum(0.3f);
 		sound.Stop("FXS_Meow02");

@@ -4,7 +4,8 @@ using Xunit;
 
 public class TimedTest : PuzzleGame {
 	[Fact]
-	public void TheClockRunsOutExplodesTheGridAndCostsALife() {
+	public void TheClockRunsOutExplodesTheGridAndCostsTheLastLife() {
+		Game.RemainingLife = 1;
 		OpenPuzzle("02_Chrono");
 		Assert.Matches("Clock/Time label \"59\\.\\d\" at", Screen);
 		Do("wait 51");
@@ -15,11 +16,29 @@ public class TimedTest : PuzzleGame {
 		Assert.Matches("MainGrid/\\d sprite \\d alpha", Screen);
 		Do("wait 3");
 		Assert.DoesNotContain("MainGrid/", Screen);
-		Assert.Contains("ReplayButton", Screen);
+		Assert.DoesNotContain("FXS_Clock_Ticking", Screen);
+		Assert.Contains("ReplayButton sprite ReplayButton color (0.50,0.50,0.50)", Screen);
+		Assert.Contains("DieButton sprite", Screen);
 		Assert.DoesNotContain("NextButton", Screen);
-		Assert.Equal(4, Lives());
+		Assert.Equal(0, Lives());
+		Do("click ReplayButton", "wait 0.5");
 		Restart();
-		Assert.Equal(4, Game.RemainingLife);
+		Assert.Equal((0, 0), (Game.RemainingLife, Game.TotalPoints));
+	}
+
+	[Fact]
+	public void TheTickingBelongsToTheLastTenSecondsOfARunningClock() {
+		OpenPuzzle("02_Chrono");
+		Do("wait 51");
+		// seed 21 draws a BonusTime: 14 s more
+		Swap(Tiles[0], Tiles[1], 21, "wait 0.02");
+		Do("click BonusTime", "wait 0.1");
+		Assert.DoesNotContain("FXS_Clock_Ticking", Screen);
+		Do("wait 13.5");
+		Assert.Contains("sound FXS_Clock_Ticking", Screen);
+		Win();
+		Do("wait 2.5");
+		Assert.DoesNotContain("FXS_Clock_Ticking", Screen);
 	}
 
 	[Fact]

@@ -31,6 +31,7 @@ public class TransitionTest : GameTest {
 		Do("wait 0.6");
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.Equal("Puzzle.03_Grotte.json", Game.CurrentLevel);
+		Assert.Empty(Game.NextTransitionJSON);
 		Assert.Contains("Background texture 03_grotte", Screen);
 	}
 
