@@ -736,20 +736,10 @@ public class PuzzleManager : MiniGameManager {
 		
 		PuzzleExplode();
 
-		Timer.Pause();
-	
-		highScore.text = "";
 		AudioManager.Instance.Stop("MSC_PuzzleChrono01");
-
-		highScore.color = Color.red;
-
-		nextButton.gameObject.SetActive(false);
 
 		// A timeout costs one life.
 		GameManager.Instance.RemainingLife--;
-
-
-		scoreBig.transform.FindChild("PointLogo").gameObject.SetActive(false);
 
 		activateFailScreen();
 	}
