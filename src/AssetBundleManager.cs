@@ -187,7 +187,11 @@ public class AssetBundleManager : MonoBehaviour
     /// <param name="bundle">Bundle.</param>
     public void UnloadBundle(Bundle bundle)
     {
-        // Only references are dropped; the bundle's loaded assets are not unloaded here.
+        if (bundle.AssetBundle != null)
+        {
+            // Unload(true) also destroys objects already loaded from this bundle.
+            bundle.AssetBundle.Unload(true);
+        }
         bundle.AssetBundle = null;
         bundle.ID = null;
         bundle.www = null;

@@ -64,7 +64,7 @@ public class BonusLife : BonusPoint {
     public virtual void OnHover() {
         if (isClicked) {
             GameManager.Instance.BestReflex = (float)timer.ElapsedTime;
-            if (timerPress.ElapsedTime >= neededTime) {
+            if (timerPress.ElapsedTime >= neededTime && !AlreadyDestroyed) {
                 spawnPoints();
                 destroyThis();
             }
@@ -76,7 +76,7 @@ public class BonusLife : BonusPoint {
     /// </summary>
     public virtual void Update() {
         radialSlider.GetComponent<UISprite>().fillAmount = (float)(timerPress.ElapsedTime / neededTime);
-        if (neededTime <= timerPress.ElapsedTime) {
+        if (neededTime <= timerPress.ElapsedTime && !AlreadyDestroyed) {
             spawnPoints();
             destroyThis();
         }

@@ -112,7 +112,7 @@ public class BonusPoint : MonoBehaviour {
     /// </summary>
     protected virtual void spawnPoints() {
         try {
-            int currTime = (int)(MaxPoint * ((LifeTime - timer.ElapsedTime) / LifeTime));
+            int currTime = Math.Max(0, (int)(MaxPoint * ((LifeTime - timer.ElapsedTime) / LifeTime)));
             if (GameManager.Instance.IsTutorial) {
                 currTime = MaxPoint;
                 GameManager.Instance.CurrentPuzzle.tutoState = 3;                

@@ -9,7 +9,7 @@ public class BonusTime : BonusPoint {
     /// </summary>
     protected override void spawnPoints() {
         
-        double currTime = (int)((14 * ((LifeTime - timer.ElapsedTime) / LifeTime)));
+        double currTime = Mathf.Max(0, (int)((14 * ((LifeTime - timer.ElapsedTime) / LifeTime))));
 
         if (GameManager.Instance.CurrentPuzzle.GetComponent<Timer>()) {
             GameManager.Instance.CurrentPuzzle.GetComponent<Timer>().bonusTime += currTime;

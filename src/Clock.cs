@@ -112,7 +112,7 @@ public class Clock : MonoBehaviour {
 			
 			if (time >= 0)
 			{
-				tmpTxt = string.Empty+time;
+				tmpTxt = time.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else
 			{

@@ -329,7 +329,7 @@ public class ElementsSpawner : MonoBehaviour {
 		// An item gate on a locked path consumes the item, unlocks the path and leaves after 2 s.
 		if(spawned.ContainsKey(go) && 
 			!GameManager.Instance.isPathUnlocked(currentElName, go.name, (int)spawned[go].GetField("ID").n) && 
-			spawned[go].GetField("condition").str.Contains("item.") )
+			spawned[go].GetField("condition") != null && spawned[go].GetField("condition").str.Contains("item.") )
 		{
 			if(checkCondition(spawned[go].GetField("condition").str))
 			{
@@ -514,8 +514,7 @@ public class ElementsSpawner : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Destroys spawned objects and leftover "Puzzle." children; the dictionary itself is not
-	/// cleared here.
+	/// Destroys spawned objects and leftover "Puzzle." children, and forgets them.
 	/// </summary>
 	public void cleanElements()
 	{
@@ -523,6 +522,7 @@ public class ElementsSpawner : MonoBehaviour {
 		{
 			Object.Destroy(item);
 		}		
+		spawned.Clear();
 		
 		foreach (Transform child in transform) 
 		{

@@ -59,17 +59,17 @@ public static class EscapeJSON
 	{
 		string result = str;
 
-		while (result.IndexOf("\\\\") != -1)
-		{ result = result.Remove(result.IndexOf("\\\\"), 1); }
-		while (result.IndexOf("\\\"") != -1)
-		{ result = result.Remove(result.IndexOf("\\\""), 1); }
-
-		while (result.IndexOf("\\u") != -1)
+		// One pass from the left, so an unescaped backslash is never read as the start of an escape.
+		for (int pos = result.IndexOf('\\'); pos != -1 && pos + 1 < result.Length; pos = result.IndexOf('\\', pos + 1))
 		{
-			int pos = result.IndexOf("\\u");
-			char newChar = (char)(int.Parse(result.Substring(pos + 4, 2), System.Globalization.NumberStyles.AllowHexSpecifier));
-			result = result.Remove(pos, 6);
-			result = result.Insert(pos, newChar.ToString());
+			if (result[pos + 1] == 'u')
+			{
+				char newChar = (char)(int.Parse(result.Substring(pos + 2, 4), System.Globalization.NumberStyles.AllowHexSpecifier));
+				result = result.Remove(pos, 6);
+				result = result.Insert(pos, newChar.ToString());
+			}
+			else if (result[pos + 1] == '\\' || result[pos + 1] == '"')
+			{ result = result.Remove(pos, 1); }
 		}
 
 		return result;

@@ -221,11 +221,10 @@ public class PuzzleMaker : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// first and second are the solved indices, which are also the tile names, and they are passed
-	/// to Switch as state slots. isSwitching stays set until EndSwitch is called.
+	/// first and second are the solved indices, which are also the tile names; the state is swapped
+	/// at the two grid slots they hold. isSwitching is set after that until EndSwitch is called.
 	/// </summary>
 	public void SwitchSprites(int first, int second, float duration = 1f) {
-		isSwitching = true;
 		Transform parent = transform.FindChild("MainGrid");
 		PuzzleTile enfant1 = parent.FindChild(String.Empty+first).GetComponent<PuzzleTile>();
 		PuzzleTile enfant2 = parent.FindChild(String.Empty+second).GetComponent<PuzzleTile>();
@@ -237,7 +236,9 @@ public class PuzzleMaker : MonoBehaviour {
 		// This reads enfant1's localPosition before its tween has moved it.
 		enfant2.moveTo(enfant1.transform.localPosition, duration);
 		enfant2.currentPosition = aux;
-		Switch(first,second);
+		EndSwitch();
+		Switch(enfant1.currentPosition,enfant2.currentPosition);
+		isSwitching = true;
 		// The swap counts as a mistake only when neither tile lands in its place. The mistake
 		// costs 100 and resets the combo.
 		if(!enfant1.isOK && !enfant2.isOK) {

@@ -188,6 +188,7 @@ public class PuzzleManager : MiniGameManager {
 
 		// Releasing Home drops the timer, so the next press starts the 0.6 s hold from zero.
 		if(!state){
+			Destroy(HomeTimer);
 			HomeTimer = null;
 		}else{
 			if(HomeTimer == null){
@@ -454,6 +455,8 @@ public class PuzzleManager : MiniGameManager {
 				}else{
 					GameManager.Instance.goTo((int)GameManager.Instances.Main,true);
 				}
+				// Left once: the level change is asked for no more than one step.
+				HomeTimer = null;
 			}
 
 		}else if(HomeButton.GetComponent<UISprite>().fillAmount < 1 && !keyOverRideHome){
@@ -514,7 +517,7 @@ public class PuzzleManager : MiniGameManager {
 
 		if(GameManager.Instance.IsTutorial){
 			
-			if(tutoState == 6){
+			if(tutoState == 6 && !IsInvoking("OnFinished")){
 				Invoke("OnFinished", 2);
 
 				CatLeg3.GetComponent<TweenAlpha>().PlayReverse();
@@ -705,7 +708,7 @@ public class PuzzleManager : MiniGameManager {
 				ts.to = new Vector3(sc,sc,1);
 				ts.duration = Random.Range(2f*durationMultiplier,3f*durationMultiplier);
 				ts.delay = RangeCoef*delayMultiplier;
-				ts.animationCurve = ExplosionCurveRot;
+				ts.animationCurve = ExplosionCurveScale;
 				
 				TweenRotation tr = child.gameObject.AddComponent<TweenRotation>();
 				tr.from = new Vector3(0,0,0);

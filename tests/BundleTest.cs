@@ -53,6 +53,9 @@ public class BundleTest : GameTest {
 		Assert.IsType<Texture2D>(bundle.AssetBundle.mainAsset);
 		Assert.False(Bundles.bundleExists("07_ile"));
 		OffLineUtils.writeBundleFromWWW(bundle.www, "Bundles/07_ile.unity3d", Application.persistentDataPath + "/");
+		Object picture = bundle.AssetBundle.mainAsset;
+		Bundles.UnloadBundle(bundle);
+		Assert.True(picture == null);
 		Bundles.DownloadBundle("07_Ile");
 		Do("wait 0.1");
 		Assert.Equal("07_ile", Bundles.GetBundle("07_ile").mainAsset.name);

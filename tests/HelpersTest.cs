@@ -28,6 +28,7 @@ public class HelpersTest : GameTest {
 	[Theory]
 	[InlineData("say \"hi\"\n\tend\u0001", "say \\\"hi\\\"\\u000A\\u0009end\\u0001")]
 	[InlineData("C:\\dir", "C:\\\\dir")]
+	[InlineData("\\\\srv \\u0041 \\\"", "\\\\\\\\srv \\\\u0041 \\\\\\\"")]
 	public void EscapeJSONRoundTrips(string plain, string escaped) {
 		Assert.Equal(escaped, EscapeJSON.EscapeStringForJSON(plain));
 		Assert.Equal(plain, EscapeJSON.UnescapeStringFromJSON(escaped));

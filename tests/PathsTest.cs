@@ -1,4 +1,5 @@
 // Job 11: the paths shown after a level (ElementsSpawner with Elements/Elements.01_Plage.json).
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -44,6 +45,20 @@ public class PathsTest : GameTest {
 		Assert.Same(puzzle, Puzzle);
 		Do("click Puzzle.02_Chrono", "wait 0.5");
 		Assert.Same(puzzle, Puzzle);
+	}
+
+	[Fact]
+	public void AGotoWithNoConditionOpensItsPuzzle() {
+		string file = Application.streamingAssetsPath + "/Elements/Elements.Test.json";
+		File.WriteAllText(file, "{\"Elements\":[{\"ID\":1,\"spriteName\":\"Path_Sable\",\"width\":200,\"height\":120,\"positionX\":0,\"positionY\":0,"
+			+ "\"trigger\":\"click.goto.Puzzle.02_Chrono\",\"path\":\"Puzzle.02_Chrono\"}]}");
+		try {
+			ElementsSpawner.Instance.spawnElements("Elements.Test", true);
+			Do("wait 0.1", "click Puzzle.02_Chrono", "wait 0.5");
+			Assert.Equal("Puzzle.02_Chrono.json", Game.CurrentLevel);
+		} finally {
+			File.Delete(file);
+		}
 	}
 
 	[Theory]

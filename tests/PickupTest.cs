@@ -26,6 +26,33 @@ public class PickupTest : PuzzleGame {
 		Assert.InRange(Clock() - left, seconds - 1.2f, seconds + 0.1f);
 	}
 
+	// Taken past their 4 s, and before they leave at 5 s.
+	[Theory]
+	[InlineData("01_Plage", 14, "BonusPoints")]
+	[InlineData("02_Chrono", 21, "BonusTime")]
+	public void APickupTakenLateGivesNothing(string level, int seed, string pickup) {
+		OpenPuzzle(level);
+		Swap(Tiles[0], Tiles[1], seed, "wait 4.5");
+		float score = Puzzle.Score, left = Clock();
+		Do("click " + pickup);
+		Assert.Equal(score, Puzzle.Score);
+		Assert.InRange(Clock() - left, -0.2f, 0.1f);
+	}
+
+	[Fact]
+	public void ALifeBonusHoveredAsItIsEarnedGivesOneLife() {
+		OpenPuzzle("01_Plage");
+		Swap(Tiles[0], Tiles[1], 3, "wait 0.1");
+		Do("press BonusLife");
+		BonusLife bonus = Object.FindObjectOfType<BonusLife>();
+		Timer held = bonus.gameObject.GetComponents<Timer>()[1];
+		while (held.ElapsedTime < 1)
+			Do("wait 0.02");
+		bonus.OnHover();
+		Do("wait 0.1", "release");
+		Assert.Equal(6, Game.RemainingLife);
+	}
+
 	// Seeds 3, 22: the draws 29 (BonusLife) and 21 (MalusLife).
 	[Theory]
 	[InlineData(3, "BonusLife", true, 6, false)]

@@ -66,6 +66,8 @@ public class PuzzleTest : PuzzleGame {
 		Assert.Contains("Score label \"900\"", Screen);
 		Swap(a, At(a.normalPosition));
 		Assert.DoesNotContain("MainGrid/" + a.name + " ", Screen);
+		for (int slot = 0; slot < 9; slot++)
+			Assert.All(Puzzle.puzzleMaker.getNeighbours(slot), n => Assert.Equal(1, System.Math.Abs(n.currentPosition / 3 - slot / 3) + System.Math.Abs(n.currentPosition % 3 - slot % 3)));
 		Do("click MainGrid/" + a.name);
 		Assert.Null(Puzzle.selectedTile);
 		Win();

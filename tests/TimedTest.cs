@@ -1,4 +1,5 @@
 // Job 6: a timed level's clock counts down, red and ticking in the last 10 s; time out explodes the grid and costs a life, unless it is done.
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +25,18 @@ public class TimedTest : PuzzleGame {
 		Do("click ReplayButton", "wait 0.5");
 		Restart();
 		Assert.Equal((0, 0), (Game.RemainingLife, Game.TotalPoints));
+	}
+
+	[Fact]
+	public void TheClockShowsTenthsUnderADecimalComma() {
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		try {
+			OpenPuzzle("02_Chrono");
+			Assert.Matches("Clock/Time label \"59\\.\\d\" at", Screen);
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
