@@ -46,7 +46,7 @@ public class PickupTest : PuzzleGame {
 		Do("press BonusLife");
 		BonusLife bonus = Object.FindObjectOfType<BonusLife>();
 		Timer held = bonus.gameObject.GetComponents<Timer>()[1];
-		while (held.ElapsedTime < 1)
+		for (int frame = 0; frame < 100 && held.ElapsedTime < 1; frame++)
 			Do("wait 0.02");
 		bonus.OnHover();
 		Do("wait 0.1", "release");
