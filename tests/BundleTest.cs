@@ -1,4 +1,4 @@
-// Job 18: bundles (AssetBundleManager): loaded by name, waited for, progress, unloaded on a level change, downloaded from the asset server and kept.
+// Bundles (AssetBundleManager): loaded by name, waited for, progress, unloaded on a level change, downloaded from the asset server and kept.
 using System.Collections.Generic;
 using System.IO;
 using System.Net;

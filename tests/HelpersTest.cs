@@ -1,4 +1,4 @@
-// Job 21: the helpers (EscapeJSON, OffLineUtils, CreateCompletePath, Timer, LabelScore, AssetLoader, UIRootRatio, ParticleSortLayer, SelfDestroyer, PointDestroyer).
+// The helpers (EscapeJSON, OffLineUtils, CreateCompletePath, Timer, LabelScore, AssetLoader, UIRootRatio, ParticleSortLayer, SelfDestroyer, PointDestroyer).
 using System.IO;
 using System.Threading;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 3 and 8: the map, and leaving a puzzle for it (or the tutorial for the menu).
+// The map, and leaving a puzzle for it (or the tutorial for the menu).
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 1, 14 and 15: the main menu, the statistics and the options.
+// The main menu, the statistics and the options.
 using System.IO;
 using System.Linq;
 using UnityEngine;

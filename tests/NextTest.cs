@@ -1,4 +1,4 @@
-// Jobs 10 and 13: Next after a win (PuzzleManager's four routes), and a finished level reached again from a path.
+// Next after a win (PuzzleManager's four routes), and a finished level reached again from a path.
 using UnityEngine;
 using Xunit;
 

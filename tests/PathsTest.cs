@@ -1,4 +1,4 @@
-// Job 11: the paths shown after a level (ElementsSpawner with Elements/Elements.01_Plage.json).
+// The paths shown after a level (ElementsSpawner with Elements/Elements.01_Plage.json).
 using System.IO;
 using System.Linq;
 using UnityEngine;

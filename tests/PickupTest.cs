@@ -1,4 +1,4 @@
-// Job 5: the bonuses and penalties drawn on a tile's first move, and what each does when taken, held or left.
+// The bonuses and penalties drawn on a tile's first move, and what each does when taken, held or left.
 using System.Globalization;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 17: the premium version through billing and the device key; the key check and the price from the store.
+// The premium version through billing and the device key; the key check and the price from the store.
 using System.Globalization;
 using System.IO;
 using System.Linq;

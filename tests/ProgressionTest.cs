@@ -1,4 +1,4 @@
-// Jobs 9 and 16: failing and the save; then GameManager's rules of the save.
+// Failing and the save; then GameManager's rules of the save.
 using System.IO;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 4 and 7: a puzzle from the map (picture, shuffle, countdown, swaps, combos, end, save) and Help; the swap and shuffle rules.
+// A puzzle from the map (picture, shuffle, countdown, swaps, combos, end, save) and Help; the swap and shuffle rules.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 20: sound (AudioManager): preload, music and effects by name, loops, stop, volumes per kind, fade, unload on a level change.
+// Sound (AudioManager): preload, music and effects by name, loops, stop, volumes per kind, fade, unload on a level change.
 using UnityEngine;
 using Xunit;
 

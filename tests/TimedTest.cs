@@ -1,4 +1,4 @@
-// Job 6: a timed level's clock counts down, red and ticking in the last 10 s; time out explodes the grid and costs a life, unless it is done.
+// A timed level's clock counts down, red and ticking in the last 10 s; time out explodes the grid and costs a life, unless it is done.
 using System.Globalization;
 using UnityEngine;
 using Xunit;

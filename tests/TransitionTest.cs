@@ -1,4 +1,4 @@
-// Jobs 12 and 19: the transition screen (Transition/<name>.json) and the transition bundles preloaded at start (TransitionManager).
+// The transition screen (Transition/<name>.json) and the transition bundles preloaded at start (TransitionManager).
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job 2: the guided tutorial.
+// The guided tutorial.
 using UnityEngine;
 using Xunit;
 
