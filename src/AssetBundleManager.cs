@@ -301,7 +301,7 @@ public class AssetBundleManager : MonoBehaviour
             }
         }
 
-        return result / (float)names.Count;
+        return result / names.Count;
 
     }
 

@@ -12,7 +12,7 @@ public class AssetLoader : MonoBehaviour {
                     return result;
             }
         }
-        return (T)(object)null;
+        return null;
     }
 
     public void GetContainer() {

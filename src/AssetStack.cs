@@ -8,6 +8,6 @@ public class AssetStack : MonoBehaviour {
             if (o != null && o.name == name && o is T)
                 return o as T;
         }
-        return (T)(object)null;
+        return null;
     }
 }

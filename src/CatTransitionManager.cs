@@ -123,8 +123,7 @@ public class CatTransitionManager : MonoBehaviour {
 		if (json.GetField ("toActivate") != null) {
 			
 			// on met tous les enfants du gameObject dans une liste
-			List<GameObject> childsOfGameobject = new List<GameObject>();
-			childsOfGameobject = GetAllChilds(gameObject, childsOfGameobject);
+			List<GameObject> childsOfGameobject = GetAllChilds(gameObject, new List<GameObject>());
 
 			// pour comparer avec le nom de la chaîne
 			Debug.Log ("To activate : " + json.GetField ("toActivate").str);

@@ -267,8 +267,7 @@ public class ElementsSpawner : MonoBehaviour {
 	void gotoAction(GameObject go)
 	{
 		Debug.Log("GO name : "+go.name);
-		string goName;
-		goName = go.name.Substring("Puzzle.".Length);
+		string goName = go.name.Substring("Puzzle.".Length);
 		
 		// A purchase redirect is already pending, so further clicks are ignored.
 		if(IsInvoking("GotoBuy"))

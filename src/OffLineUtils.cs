@@ -5,8 +5,6 @@ using UnityEngine;
 
 public class OffLineUtils {
 
-	public OffLineUtils (){}
-
 	/// <summary>
 	/// Any read or parse exception is logged and null returned; callers must check for null.
 	/// </summary>

@@ -5,9 +5,6 @@ using UnityEngine;
 /// </summary>
 public class PointDestroyer : MonoBehaviour {
 
-	public PointDestroyer () {
-	}
-
 	public void Destroyer () {
 		Destroy (gameObject);
 	}

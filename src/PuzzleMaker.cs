@@ -243,7 +243,7 @@ public class PuzzleMaker : MonoBehaviour {
 		// costs 100 and resets the combo.
 		if(!enfant1.isOK && !enfant2.isOK) {
 			GetComponent<PuzzleManager>().Score -= 100;
-			GameObject points = (NGUITools.AddChild(gameObject, PointsLabel));
+			GameObject points = NGUITools.AddChild(gameObject, PointsLabel);
 			points.GetComponent<UILabel>().text = "- "+100;
 			points.transform.position = (enfant1.transform.position + enfant2.transform.position)/2;
 			points.GetComponent<TweenPosition>().SetStartToCurrentValue();
@@ -256,7 +256,7 @@ public class PuzzleMaker : MonoBehaviour {
 		if(combo > 1) {
 			int score = 20*combo;
 			GetComponent<PuzzleManager>().Score += score;
-			GameObject points = (NGUITools.AddChild(gameObject, PointsLabel));
+			GameObject points = NGUITools.AddChild(gameObject, PointsLabel);
 			points.GetComponent<UILabel>().text = "Combo X"+combo+" = "+score;
 			points.transform.position = (enfant1.transform.position + enfant2.transform.position)/2;
 			points.GetComponent<UILabel>().color = Color.green;

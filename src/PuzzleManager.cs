@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Stopwatch = System.Diagnostics.Stopwatch;
 
 public class PuzzleManager : MiniGameManager {
 
@@ -202,21 +201,19 @@ public class PuzzleManager : MiniGameManager {
 
 	void InitializePuzzle(JSONObject json){
 
-		PuzzleInfosContainer pic = new PuzzleInfosContainer(json);
+		pzInfo = new PuzzleInfosContainer(json);
 
 		List<string> bundles = new List<string>();
 
-		pzInfo = pic;
+		assetLoader.LoadAsset<Texture2D>(pzInfo.ImageID);
 
-		assetLoader.LoadAsset<Texture2D>(pic.ImageID);
-
-		Clock.MaxTime = pic.TimeLimit;
+		Clock.MaxTime = pzInfo.TimeLimit;
 
 		AssetBundleManager.Instance.DownloadBundle(pzInfo.ImageID, string.Empty);
 
 		bundles.Add(pzInfo.ImageID);
 
-		if(pic.Background != null){	
+		if(pzInfo.Background != null){	
 
 			AssetBundleManager.Instance.DownloadBundle(pzInfo.Background, string.Empty);
 
@@ -953,9 +950,7 @@ public class PuzzleManager : MiniGameManager {
 				
 				do
 				{
-					int count = unmovedSprites.Count;
-					
-					randomIndex = (int) (UnityEngine.Random.Range(0f, (float)count) );
+					randomIndex = (int)UnityEngine.Random.Range(0f, unmovedSprites.Count);
 					
 				}while(tbs.ContainsKey(randomIndex));
 				

@@ -35,9 +35,9 @@ public class PuzzleTile : MonoBehaviour {
 
 		// récupère les composants
 		sprite = GetComponent<UISprite> ();	// UISprite
-		tweenPosition = gameObject.AddComponent<TweenPosition> () as TweenPosition;	// TweenPosition
-		tweenScale = gameObject.AddComponent<TweenScale> () as TweenScale;	// TweenScale
-		boxCollider = gameObject.AddComponent<BoxCollider>() as BoxCollider;	// BoxCollider
+		tweenPosition = gameObject.AddComponent<TweenPosition> ();	// TweenPosition
+		tweenScale = gameObject.AddComponent<TweenScale> ();	// TweenScale
+		boxCollider = gameObject.AddComponent<BoxCollider>();	// BoxCollider
 		// The collider is sized from the sprite at Awake. A later change to the sprite size does
 		// not resize it.
 		boxCollider.size = new Vector3(sprite.width, sprite.height,0);

@@ -37,7 +37,7 @@ public class StatManager : MonoBehaviour {
 
 		// Lower reflex times fill the bar more. Example: 1.5 gives 0.75. Values above 6 give a
 		// negative value.
-		SliderNinChat.value = 1.0f - (float) GameManager.Instance.BestReflex / 6.0f;
+		SliderNinChat.value = 1.0f - GameManager.Instance.BestReflex / 6.0f;
 
 		TotalPointsLabel.text = FormatLabel(GameManager.Instance.TotalPoints+"");
 

@@ -36,7 +36,7 @@ public class Timer : MonoBehaviour {
 	
 	public void StartSystem(){
 	   // Wall-clock mode stores seconds since DateTime.MinValue, the same base getTime uses.
-	   StartTime = global::System.DateTime.Now.Subtract(global::System.DateTime.MinValue).TotalSeconds;
+	   StartTime = DateTime.Now.Subtract(DateTime.MinValue).TotalSeconds;
 		this.System = true;
 		Started = true;
 	}
@@ -76,7 +76,7 @@ public class Timer : MonoBehaviour {
 	
 	private double getTime(){
 		if(this.System){
-			return global::System.DateTime.Now.Subtract(global::System.DateTime.MinValue).TotalSeconds;
+			return DateTime.Now.Subtract(DateTime.MinValue).TotalSeconds;
 		}else{
 			return Time.time;
 		}
