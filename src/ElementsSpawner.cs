@@ -189,8 +189,7 @@ public class ElementsSpawner : MonoBehaviour {
 		else   if(conditionResult.Contains("item."))
 	    {
 			
-			// Strips the five characters of "item.".
-			conditionResult = conditionResult.Substring(5);
+			conditionResult = conditionResult.Substring("item.".Length);
 			foreach(string itemkey in   GameManager.Instance.Items.Keys)
 				{
 					string tmpKeys = itemkey;
@@ -244,12 +243,12 @@ public class ElementsSpawner : MonoBehaviour {
 		
 		if (trigger.Contains("click."))
 		{
-			string tmpTri = trigger.Substring(trigger.IndexOf("click.")+6);
+			string tmpTri = trigger.Substring(trigger.IndexOf("click.")+"click.".Length);
 			
 			
 			if (tmpTri.Contains("goto."))
 			{
-				tmpTri = tmpTri.Substring(tmpTri.IndexOf("goto.")+5);	
+				tmpTri = tmpTri.Substring(tmpTri.IndexOf("goto.")+"goto.".Length);	
 				owner.name = tmpTri; // The target is defined as the name of the game object
 				UIEventListener.Get(owner).onClick = gotoAction;
 			}

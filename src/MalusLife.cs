@@ -11,13 +11,13 @@ public class MalusLife : BonusLife
 	{
 		base.Start ();
 		
-		// Difficulty 0 gives a fixed 6 s fuse; 1 gives 4 to 6 s; any higher value gives 2 to 6 s.
-		if (GameManager.Instance.difficulty == 0)
+		// Easy gives a fixed 6 s fuse; normal gives 4 to 6 s; expert gives 2 to 6 s.
+		if (GameManager.Instance.difficulty == GameMode.EASY)
 		{
 			timeToDestroy = 6;
 		}
 		else
-		if (GameManager.Instance.difficulty == 1)
+		if (GameManager.Instance.difficulty == GameMode.NORMAL)
 		{
 			timeToDestroy = 6-Random.Range (0f, 2f);
 		}

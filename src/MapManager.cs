@@ -86,7 +86,7 @@ public class MapManager : MonoBehaviour {
         string currMapPart = score;
 
         if (score.Contains("Puzzle."))
-            currMapPart = score.Remove(0, 7);
+            currMapPart = score.Remove(0, "Puzzle.".Length);
         
         if(MapPather.transform.FindChild("Map_" + currMapPart)) {
             GameObject go = MapPather.transform.FindChild("Map_" + currMapPart).gameObject;

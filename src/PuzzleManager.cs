@@ -461,7 +461,7 @@ public class PuzzleManager : MiniGameManager {
 		}
 
 		// While Help is held, a penalty is charged every 0.4 s, and the timer is replaced to
-		// restart the interval. The penalty is 25 at difficulty 0, 50 at 1 and 100 at 2.
+		// restart the interval. The penalty is 25 in easy, 50 in normal and 100 in expert.
 		if(helpState && helpTimerMalus.ElapsedTime > 0.4f){
 			Destroy(helpTimerMalus);
 			helpTimerMalus = this.gameObject.AddComponent<Timer>();
@@ -470,9 +470,9 @@ public class PuzzleManager : MiniGameManager {
 
 			int amount = 25;
 
-			if(GameManager.Instance.difficulty == 1){
+			if(GameManager.Instance.difficulty == GameMode.NORMAL){
 				amount = 50;
-			}else if(GameManager.Instance.difficulty == 2){
+			}else if(GameManager.Instance.difficulty == GameMode.EXPERT){
 				amount = 100;
 			}
 
@@ -1152,7 +1152,7 @@ public class PuzzleManager : MiniGameManager {
 			// Saves the outline colour so it can be restored on deselect.
 			PreviousColor = outline.color;
 
-			outline.color = new Color32(0,0,255,255);
+			outline.color = HighLight;
 			outline.alpha = .8f;
 			
 			ta.enabled = false;
