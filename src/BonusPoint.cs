@@ -112,14 +112,14 @@ public class BonusPoint : MonoBehaviour {
     /// </summary>
     protected virtual void spawnPoints() {
         try {
-            int currTime = Math.Max(0, (int)(MaxPoint * ((LifeTime - timer.ElapsedTime) / LifeTime)));
+            int pointsEarned = Math.Max(0, (int)(MaxPoint * ((LifeTime - timer.ElapsedTime) / LifeTime)));
             if (GameManager.Instance.IsTutorial) {
-                currTime = MaxPoint;
+                pointsEarned = MaxPoint;
                 GameManager.Instance.CurrentPuzzle.tutoState = 3;                
             }
-            GameManager.Instance.CurrentPuzzle.Score += currTime;
+            GameManager.Instance.CurrentPuzzle.Score += pointsEarned;
             GameObject go = NGUITools.AddChild(transform.parent.gameObject, points);
-            go.GetComponent<UILabel>().text = "+ " + currTime;
+            go.GetComponent<UILabel>().text = "+ " + pointsEarned;
             go.GetComponent<UILabel>().color = pointsColor;
             go.transform.position = transform.position;
             go.GetComponent<TweenPosition>().SetStartToCurrentValue();

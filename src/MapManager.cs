@@ -82,11 +82,11 @@ public class MapManager : MonoBehaviour {
         GameManager.Instance.goTo(6);
     }
 
-    public void activeMapPart(string score, bool FirstView = false, float delay = 0f) {
-        string currMapPart = score;
+    public void activeMapPart(string level, bool FirstView = false, float delay = 0f) {
+        string currMapPart = level;
 
-        if (score.Contains("Puzzle."))
-            currMapPart = score.Remove(0, "Puzzle.".Length);
+        if (level.Contains("Puzzle."))
+            currMapPart = level.Remove(0, "Puzzle.".Length);
         
         if(MapPather.transform.FindChild("Map_" + currMapPart)) {
             GameObject go = MapPather.transform.FindChild("Map_" + currMapPart).gameObject;

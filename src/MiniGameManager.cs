@@ -15,7 +15,7 @@ public abstract class MiniGameManager : MonoBehaviour {
 
 	protected UILabel timeLabel = null;
 	
-	protected UIButton bj = null;
+	protected UIButton helpButton = null;
 	protected UIButton TryAgainButton = null;
 
 	private float scoreBase = 1000f;
@@ -88,13 +88,13 @@ public abstract class MiniGameManager : MonoBehaviour {
 
 		GameObject HelpButtonGameObject = GameObject.Find("HelpButton");
 		if(HelpButtonGameObject)  {
-			bj = HelpButtonGameObject.GetComponent<UIButton>();
+			helpButton = HelpButtonGameObject.GetComponent<UIButton>();
 			// The button starts on the sprite for three remaining hints and steps down as hints
 			// are used.
-			bj.normalSprite = "Help3";
-			bj.hoverSprite = "Help3";
-			bj.pressedSprite = "Help2";
-			bj.onClick.Add(new EventDelegate(OnHelp));
+			helpButton.normalSprite = "Help3";
+			helpButton.hoverSprite = "Help3";
+			helpButton.pressedSprite = "Help2";
+			helpButton.onClick.Add(new EventDelegate(OnHelp));
 		}
 		
 		GameObject TryAgainGameObject = GameObject.Find("TryAgain");
@@ -223,14 +223,14 @@ public abstract class MiniGameManager : MonoBehaviour {
 			Help();
 			remainingHelpTimes--;
 			nbHelp ++;
-			if(bj) {
-				bj.normalSprite = "Help"+remainingHelpTimes;
-				bj.hoverSprite = "Help"+remainingHelpTimes;
+			if(helpButton) {
+				helpButton.normalSprite = "Help"+remainingHelpTimes;
+				helpButton.hoverSprite = "Help"+remainingHelpTimes;
 				// The pressed sprite shows the count after the next press, floored at 0.
-				bj.pressedSprite = "Help"+(remainingHelpTimes-1 > 0 ? remainingHelpTimes-1 : 0);
+				helpButton.pressedSprite = "Help"+(remainingHelpTimes-1 > 0 ? remainingHelpTimes-1 : 0);
 			}
-			// bj is dereferenced here without the null check used above.
-			if(remainingHelpTimes == 0) bj.isEnabled = false;
+			// helpButton is dereferenced here without the null check used above.
+			if(remainingHelpTimes == 0) helpButton.isEnabled = false;
 		}
 		yield return new WaitForSeconds(0.5f);
 		helpDelay = false;

@@ -283,8 +283,8 @@ public class PuzzleMaker : MonoBehaviour {
 	}
 
 	public void TriggerEnd () {
-		// whenFinished is called after 2 seconds, despite the name, and it must not be null.
-		StartCoroutine(wait3Seconds());
+		// whenFinished is called after 2 seconds, and it must not be null.
+		StartCoroutine(wait2Seconds());
 	}
 	
 	public PuzzleTile getTile(int normalPosition){
@@ -338,7 +338,7 @@ public class PuzzleMaker : MonoBehaviour {
 		}
 	}
 	
-	System.Collections.IEnumerator wait3Seconds() {
+	System.Collections.IEnumerator wait2Seconds() {
 		yield return new WaitForSeconds(2);
 
 		whenFinished();

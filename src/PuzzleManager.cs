@@ -1251,16 +1251,16 @@ public class PuzzleManager : MiniGameManager {
 		// fixes or when fewer than two misplaced tiles remain.
 		while(num < helpNumber && pt.Count > 1){
 			int rand  = (int)( UnityEngine.Random.value * pt.Count );
-			PuzzleTile toToSwitch = pt[rand];
+			PuzzleTile toSwitch = pt[rand];
 
-			puzzleMaker.SwitchSprites(toToSwitch.normalPosition,toToSwitch.currentPosition,.5f);
-			pt.Remove(toToSwitch);
+			puzzleMaker.SwitchSprites(toSwitch.normalPosition,toSwitch.currentPosition,.5f);
+			pt.Remove(toSwitch);
 			num ++;
 
 			// If the displaced tile also landed in its right place, it is removed and counted too,
 			// so one swap can use up two fixes.
-			if(puzzleMaker.Tiles[toToSwitch.currentPosition].isOK){
-				pt.Remove(puzzleMaker.Tiles[toToSwitch.currentPosition]);
+			if(puzzleMaker.Tiles[toSwitch.currentPosition].isOK){
+				pt.Remove(puzzleMaker.Tiles[toSwitch.currentPosition]);
 				num ++;
 			}
 		}
