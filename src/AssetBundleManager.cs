@@ -224,20 +224,7 @@ public class AssetBundleManager : MonoBehaviour
         if (bundle == null ){
 			return ; 
 		}
-        if (bundle.AssetBundle != null)
-        {
-            // Unload(true) also destroys objects already loaded from this bundle.
-            bundle.AssetBundle.Unload(true);
-        }
-        bundle.AssetBundle = null;
-        bundle.ID = null;
-        bundle.www = null;
-
-        //ceci est une action dangereuse
-        if (!AssetBundles.Remove(bundle))
-        {
-            Debug.LogError("Fail to remove bundle from list!");
-        }
+        UnloadBundle(bundle);
     }
 
     #endregion
